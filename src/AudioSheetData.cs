@@ -1,0 +1,8 @@
+using Dalmevia;
+
+/// <summary>
+/// Table of audio rows keyed by id.
+/// </summary>
+public class AudioSheetData : VSheetData<AudioRowData>
+{
+}

@@ -1,0 +1,13 @@
+namespace Dalmevia
+{
+    /// <summary>
+    /// Request is the default value zero.
+    /// </summary>
+    public enum EUpdateMode
+    {
+        Request,
+        Auto,
+        Wifi,
+        Off,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalmevia
+{
+    /// <summary>
+    /// Product table in the Dalmevia namespace.
+    /// </summary>
+    public class ProductSheetData : VSheetData<ProductRowData>
+    {
+    }
+}

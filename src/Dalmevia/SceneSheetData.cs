@@ -1,0 +1,11 @@
+using Dalmevia;
+
+namespace Dalmevia
+{
+    /// <summary>
+    /// Scene table keyed by id.
+    /// </summary>
+    public class SceneSheetData : VSheetData<SceneRowData>
+    {
+    }
+}

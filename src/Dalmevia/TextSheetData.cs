@@ -1,0 +1,9 @@
+namespace Dalmevia
+{
+    /// <summary>
+    /// Text table in the Dalmevia namespace.
+    /// </summary>
+    public class TextSheetData : VSheetData<TextRowData>
+    {
+    }
+}

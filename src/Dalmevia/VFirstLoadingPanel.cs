@@ -1,0 +1,9 @@
+namespace Dalmevia {
+	public class VFirstLoadingPanel : VBaseLoadingPanel {
+		/// <summary>
+		/// The prefab name has to match the asset the UI module resolves for panels.
+		/// </summary>
+		public VFirstLoadingPanel() : base ("first_loading_panel") {
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Dalmevia {
+	public class VOtherLoadingPanel : VBaseLoadingPanel {
+		/// <summary>
+		/// The prefab name has to match the asset the UI module resolves for panels.
+		/// </summary>
+		public VOtherLoadingPanel() : base("other_loading_panel") {
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using Dalmevia.Data;
+using Dalmevia.Sheet;
+using UnityEngine;
+
+
+/// <summary>
+/// Plays one-shot visual effects; each effect object runs itself once built, so nothing is held
+/// here.
+/// </summary>
+public class EffectMgr : GamingMgrBase
+{
+    public override void Init(params object[] data)
+    {
+        base.Init(data);
+    }
+    /// <summary>
+    /// Has no state to release between rounds.
+    /// </summary>
+    public override void Clean()
+    {
+    }
+    /// <summary>
+    /// 存在一套对象池 让炸开的效果带有球的颜色 销毁的时候就去隐藏球的材质
+    /// </summary>
+    /// <param name="pos"></param>
+    public void PlayBallExplosion(Vector2 pos,Color32 color)
+    {
+        // The object is not kept; its constructor alone starts the effect.
+        ExplosionDropItem item = new ExplosionDropItem(pos,color);
+    }
+    public void PlayScoreAddEffect(Vector2 pos, int score)
+    {
+        AddScoreItem item = new AddScoreItem(pos, score);
+    }
+    public void PlayNormalExplosionEffect(Vector2 pos, Color32 color32)
+    {
+        NormalExplosionItem item = new NormalExplosionItem(pos, color32);
+    }
+    public void PlayBigBallExplosionEffect(Vector2 pos, Color32 color32)
+    {
+        BigBallExplosionItem item = new BigBallExplosionItem(pos, color32);
+    }
+    public void PlayLinkBallExplosionEffect(Vector2 pos, Color32 color32)
+    {
+        LinkBallExplosionItem item = new LinkBallExplosionItem(pos, color32);
+    }
+}
