@@ -356,7 +356,7 @@ public class BallMgr : GamingMgrBase
     {
         if (_go_ballBaseDic.Count == 0)
         {
-            var cdInfo = Dalmevia.V.SheetData<Balls_bounce_blast_stageSheetData>().key2RowDataDict[_gamingLogicMgr.SceneId];
+            var cdInfo = V.SheetData<Balls_bounce_blast_stageSheetData>().key2RowDataDict[_gamingLogicMgr.SceneId];
             DropMutiBalls(cdInfo.emptyDropBall[0], cdInfo.emptyDropBall[1], _gamingLogicMgr.CurDropData.skinType);
         }
     }

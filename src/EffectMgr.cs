@@ -1,5 +1,3 @@
-using Dalmevia.Data;
-using Dalmevia.Sheet;
 using UnityEngine;
 
 

@@ -130,9 +130,9 @@ public class GameOverPanel : VPanel
             {
                 MagicSingleton<MagicSdk>.Instance.onEvent("Back_score");
 
-                // Closes this panel and then the top panel before the home scene loads.
+                // Closes this panel and then every other panel before the home scene loads.
                 Close();
-                V.UIModule<MUIModule>().ClosePanel();
+                V.UIModule<MUIModule>().ClosePanel(null, true);
 
                 string sceneBundlePath = V.SheetData<SceneSheetData>(string.Empty).key2RowDataDict[(int)SceneId.HomeScene].sceneBunldePath;
                 V.Launch2Scene(V.SceneLoader<HomeSceneLoader>(), V.Scene<HomeScene>(), sceneBundlePath, (success) => { });

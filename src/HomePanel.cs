@@ -37,7 +37,7 @@ public class HomePanel : VPanel {
                 // before the scene launches.
                 var sceneRow = mainSceneSheetData.key2RowDataDict[1001];
                 var sceneBundlePath = sceneRow.sceneBunldePath;
-                V.Launch2Scene(V.SceneLoader<GamingSceneLoader>(), V.Scene<NormalGamingScene>(), sceneBundlePath);
+                V.Launch2Scene(V.SceneLoader<GamingSceneLoader>(), V.Scene<NormalGamingScene>(), sceneBundlePath, (success) => { });
 
                 // The home panel closes itself after the scene launch is requested.
                 this.Close();

@@ -17,7 +17,7 @@ public class HomeScene : VScene
                 var needResoreGuan = (bool)args_[0];
                 var stageId = (int)args_[1];
                 var levelId = (int)args_[2];
-                V.UIModule<MUIModule>().OpenPanel<HomePanel>(params_: new object[] { needResoreGuan, stageId, levelId});//进入主界面
+                V.UIModule<MUIModule>().OpenPanel<HomePanel>(args: new object[] { needResoreGuan, stageId, levelId});//进入主界面
             }
             else {
                 V.UIModule<MUIModule>().OpenPanel<HomePanel>();

@@ -9,5 +9,6 @@ namespace Dalmevia
         Auto,
         Wifi,
         Off,
+        RequestForever,
     }
 }

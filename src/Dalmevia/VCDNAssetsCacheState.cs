@@ -17,7 +17,7 @@ namespace Dalmevia
         {
             get
             {
-                if(VEntry.instance.config.assets_update_mode == EBundleUpdateStrategy.RequestForever)
+                if(VEntry.instance.config.assets_update_mode == EUpdateMode.RequestForever)
                 {
                     // RequestForever retries a failing bundle with no practical limit, so the
                     // state may stay in the asset phase for good.

@@ -27,7 +27,7 @@ namespace Dalmevia
         /// <summary>
         /// 加载阶段
         /// </summary>
-        public EBundleLoaderPhase loadState = EBundleLoaderPhase.NONE;
+        public EBundleLoaderPhase loadState = EBundleLoaderPhase.READY;
         /// <summary>
         /// 得到的资源
         /// </summary>

@@ -129,7 +129,7 @@ namespace Dalmevia
             UpdateSend();
 
             // The timer is cleared before reconnecting, because Connect sets up a new one.
-            if (_delayCheckTimer != null && _delayCheckTimer.IsExpired())
+            if (_delayCheckTimer != null && _delayCheckTimer.IsExpired(false))
             {
                 _delayCheckTimer = null;
                 if (_state != EClientState.Connected)
