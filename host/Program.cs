@@ -62,7 +62,7 @@ public static class Program
         return null;
     }
 
-    static void Click(string name)
+    public static void Click(string name)
     {
         var button = StandIn.Objects.Where(g => g.name == name && g.activeInHierarchy)
             .Select(g => g.GetComponent<Button>())
@@ -72,7 +72,7 @@ public static class Program
         StandIn.Frame(StandIn.FrameTime);
     }
 
-    static void Tap(string name)
+    public static void Tap(string name)
     {
         var target = StandIn.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         if (target == null || Camera.main == null) { Console.WriteLine("nothing to tap: " + name); return; }
@@ -80,7 +80,7 @@ public static class Program
         StandIn.Frame(StandIn.FrameTime);
     }
 
-    static void Show()
+    public static void Show()
     {
         foreach (var canvas in StandIn.Objects.Select(g => g.GetComponent<Canvas>()).Where(c => c != null && c.enabled && c.name.EndsWith("_canvas")))
         {

@@ -12,9 +12,8 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal Func<bool> doneCheck;
-        internal Func<float> progressCheck;
         public bool isDone { get { return doneCheck == null || doneCheck(); } }
-        public float progress { get { return isDone ? 1f : progressCheck == null ? 0f : progressCheck(); } }
+        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     public class ScriptableObject : Object

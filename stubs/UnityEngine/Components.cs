@@ -106,6 +106,19 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector2 offset;
         internal Vector2 Center { get { return transform.TransformPoint(offset); } }
+        /// <summary>The body on this object or its nearest ancestor; colliders of one body never touch each other.</summary>
+        public Rigidbody2D attachedRigidbody
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parent)
+                {
+                    var body = t.GetComponent<Rigidbody2D>();
+                    if (body != null) return body;
+                }
+                return null;
+            }
+        }
         internal virtual bool Contains(Vector2 p) { return false; }
     }
 
@@ -127,7 +140,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No simulation: only trigger overlaps of colliders, checked every fixed step.</summary>
+    /// <summary>No simulation: only trigger overlaps of colliders, checked every fixed step. As in Unity, a pair
+    /// needs a body on at least one side, and colliders of one body do not touch.</summary>
     public static class Physics2D
     {
         internal static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
@@ -171,7 +185,8 @@ namespace UnityEngine
                 {
                     Collider2D a = live[i], b = live[j];
                     if (!a.isTrigger && !b.isTrigger) continue;
-                    if (a.transform.root == b.transform.root) continue;
+                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    if (ra == rb) continue;
                     if (Overlap(a, b)) now.Add((a, b));
                 }
             foreach (var pair in contacts.ToArray())

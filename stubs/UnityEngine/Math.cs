@@ -142,6 +142,7 @@ namespace UnityEngine
     public static class Random
     {
         internal static System.Random rng = new System.Random();
+        public static void InitState(int seed) { rng = new System.Random(seed); }
         /// <summary>Inclusive of both ends.</summary>
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
         /// <summary>Exclusive of max, as Unity's.</summary>
