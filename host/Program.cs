@@ -62,11 +62,14 @@ public static class Program
         return null;
     }
 
+    /// <summary>Clicks the first button of that name, in hierarchy order, on the top panel that has one
+    /// (the enabled canvas that comes last among its siblings).</summary>
     public static void Click(string name)
     {
-        var button = StandIn.Objects.Where(g => g.name == name && g.activeInHierarchy)
-            .Select(g => g.GetComponent<Button>())
-            .FirstOrDefault(b => b != null && b.interactable && CanvasOf(b.transform) != null && CanvasOf(b.transform).enabled);
+        var button = StandIn.Objects.Select(g => g.GetComponent<Canvas>()).Where(c => c != null && c.enabled && c.gameObject.activeInHierarchy)
+            .OrderByDescending(c => c.transform.GetSiblingIndex())
+            .Select(c => c.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == name && b.interactable))
+            .FirstOrDefault(b => b != null);
         if (button == null) Console.WriteLine("no button " + name);
         else button.onClick.Invoke();
         StandIn.Frame(StandIn.FrameTime);

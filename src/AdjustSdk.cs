@@ -14,7 +14,7 @@ public class AdjustSdk : XSingleton<AdjustSdk>
     private DateTime _tempTime;
     protected AdjustSdk()
     {
-
+        _tempTime = DateTime.Now;
     }
 
 

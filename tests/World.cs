@@ -38,9 +38,16 @@ public static class World
 
     public static void Wait(float seconds) { StandIn.Run(seconds); }
 
-    public static void Click(string name, float wait = 0.5f) { Program.Click(name); StandIn.Run(wait); }
+    public static void Click(string name, float wait = 1f) { Program.Click(name); StandIn.Run(wait); }
 
-    public static GameObject Find(string name) { return StandIn.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
+    /// <summary>An active object by name, looked for first on the enabled canvases from the top one down.</summary>
+    public static GameObject Find(string name)
+    {
+        var onCanvas = StandIn.Objects.Select(g => g.GetComponent<Canvas>()).Where(c => c != null && c.enabled && c.gameObject.activeInHierarchy)
+            .OrderByDescending(c => c.transform.GetSiblingIndex())
+            .SelectMany(c => c.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name);
+        return onCanvas != null ? onCanvas.gameObject : StandIn.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+    }
 
     public static string Text(string name) { return Find(name).GetComponent<Text>().text; }
 
