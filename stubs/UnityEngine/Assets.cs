@@ -243,51 +243,65 @@ namespace UnityEngine
 
     public sealed class Cache
     {
-        public long spaceOccupied { get { return Caching.entries.Sum(e => (long)e["bytes"]); } }
+        public long spaceOccupied { get { return Caching.SpaceOccupied(); } }
     }
 
-    /// <summary>Bundles fetched with a hash, kept (url, hash, bytes) in cache.json under persistentDataPath;
-    /// matched by bundle file name and hash, as Unity does.</summary>
+    /// <summary>Bundles fetched with a hash, kept (url, hash, bytes) in cache.json under persistentDataPath and
+    /// matched by url and hash. A request's thread may store while the game reads, hence the lock.</summary>
     public static class Caching
     {
         internal static JArray entries = new JArray();
+        static readonly object gate = new object();
         static string Dir { get { return Path.Combine(Application.persistentDataPath, "bundle_cache"); } }
         static string Index { get { return Path.Combine(Application.persistentDataPath, "cache.json"); } }
 
         public static Cache defaultCache { get { return new Cache(); } }
 
-        internal static void Load() { entries = File.Exists(Index) ? JArray.Parse(File.ReadAllText(Index)) : new JArray(); }
+        internal static void Load() { lock (gate) entries = File.Exists(Index) ? JArray.Parse(File.ReadAllText(Index)) : new JArray(); }
 
-        internal static string Key(string url) { return Path.GetFileName(Uri.UnescapeDataString(url.Split('?')[0])); }
+        /// <summary>The bundle's file name in a url.</summary>
+        internal static string Key(string url) { return Path.GetFileName(Unescaped(url)); }
+        static string Unescaped(string url) { return Uri.UnescapeDataString(url.Split('?')[0]); }
 
         static JObject Find(string url, Hash128 hash)
         {
-            return entries.OfType<JObject>().FirstOrDefault(e => Key((string)e["url"]) == Key(url) && (string)e["hash"] == hash.ToString());
+            return entries.OfType<JObject>().FirstOrDefault(e => Unescaped((string)e["url"]) == Unescaped(url) && (string)e["hash"] == hash.ToString());
         }
 
-        public static bool IsVersionCached(string url, Hash128 hash) { return Find(url, hash) != null; }
+        internal static long SpaceOccupied() { lock (gate) return entries.Sum(e => (long)e["bytes"]); }
+
+        public static bool IsVersionCached(string url, Hash128 hash) { lock (gate) return Find(url, hash) != null; }
 
         internal static byte[] Read(string url, Hash128 hash)
         {
-            var e = Find(url, hash);
-            return e == null ? null : File.ReadAllBytes(Path.Combine(Dir, (string)e["file"]));
+            lock (gate)
+            {
+                var e = Find(url, hash);
+                return e == null ? null : File.ReadAllBytes(Path.Combine(Dir, (string)e["file"]));
+            }
         }
 
         internal static void Store(string url, Hash128 hash, byte[] bytes)
         {
-            if (Find(url, hash) != null) return;
-            Directory.CreateDirectory(Dir);
-            string file = Key(url) + "." + hash;
-            File.WriteAllBytes(Path.Combine(Dir, file), bytes);
-            entries.Add(new JObject { ["url"] = url, ["hash"] = hash.ToString(), ["bytes"] = bytes.LongLength, ["file"] = file });
-            File.WriteAllText(Index, entries.ToString());
+            lock (gate)
+            {
+                if (Find(url, hash) != null) return;
+                Directory.CreateDirectory(Dir);
+                string file = Guid.NewGuid().ToString("N") + "." + Key(url);
+                File.WriteAllBytes(Path.Combine(Dir, file), bytes);
+                entries.Add(new JObject { ["url"] = url, ["hash"] = hash.ToString(), ["bytes"] = bytes.LongLength, ["file"] = file });
+                File.WriteAllText(Index, entries.ToString());
+            }
         }
 
         public static bool ClearCache()
         {
-            if (Directory.Exists(Dir)) Directory.Delete(Dir, true);
-            entries = new JArray();
-            File.WriteAllText(Index, entries.ToString());
+            lock (gate)
+            {
+                if (Directory.Exists(Dir)) Directory.Delete(Dir, true);
+                entries = new JArray();
+                File.WriteAllText(Index, entries.ToString());
+            }
             return true;
         }
     }

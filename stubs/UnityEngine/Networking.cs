@@ -34,6 +34,16 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        static readonly System.Collections.Generic.List<Task> inFlight = new System.Collections.Generic.List<Task>();
+
+        /// <summary>While HTTP requests are in flight a frame takes real time, up to its length, so that
+        /// game time and the network's time agree.</summary>
+        internal static void WaitInFlight(float seconds)
+        {
+            Task[] tasks;
+            lock (inFlight) { inFlight.RemoveAll(t => t.IsCompleted); tasks = inFlight.ToArray(); }
+            if (tasks.Length > 0) Task.WaitAny(tasks, TimeSpan.FromSeconds(seconds));
+        }
         public string url { get; private set; }
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; private set; }
@@ -64,6 +74,7 @@ namespace UnityEngine.Networking
                 {
                     cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
                     task = Fetch(cancel.Token);
+                    lock (inFlight) inFlight.Add(task);
                 }
                 else
                 {

@@ -50,6 +50,7 @@ namespace UnityEngine
 
         public static void Frame(float dt)
         {
+            Networking.UnityWebRequest.WaitInFlight(dt);
             Time.Advance(dt);
             Input.BeginFrame();
             var actions = nextFrame.ToArray();
