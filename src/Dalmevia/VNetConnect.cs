@@ -543,15 +543,36 @@ namespace Dalmevia
         }
 
         /// <summary>
-        /// This is a two-state loop: read the 4-byte header, then read exactly the length it names,
-        /// then go back. A short read re-issues BeginRead for the bytes that remain.
+        /// Read callbacks run on a socket thread. A connection closed by the peer, or a failed
+        /// read, ends in an exception here, reported as a disconnect of the current client, as in
+        /// OnEndWrite.
         /// </summary>
         void OnEndRead(IAsyncResult ar)
         {
             RecvItemObject item = (RecvItemObject)ar.AsyncState;
+            try
+            {
+                EndRead(ar);
+            }
+            catch
+            {
+                if (item.client.Equals(_tcpClient))
+                {
+                    _state = EClientState.Closing;
+                    MakeNetworkMessage(MsgID.CLIENT_DISCONNECT);
+                }
+            }
+        }
+
+        /// <summary>
+        /// This is a two-state loop: read the 4-byte header, then read exactly the length it names,
+        /// then go back. A short read re-issues BeginRead for the bytes that remain.
+        /// </summary>
+        void EndRead(IAsyncResult ar)
+        {
+            RecvItemObject item = (RecvItemObject)ar.AsyncState;
             int size = item.client.GetStream().EndRead(ar);
-            // A zero-byte read means the peer closed the connection. The exception is thrown on
-            // the callback thread.
+            // A zero-byte read means the peer closed the connection; OnEndRead reports it.
             if (size == 0)
             {
                 throw new Exception("remote close the connection");
