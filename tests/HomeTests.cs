@@ -112,6 +112,6 @@ public class HomeTests
         var ball = GameObject.Find("balls").transform.GetChild(0);
         Assert.Equal("img_ball_", ball.Find("ball_emoji").GetComponent<SpriteRenderer>().sprite.name.Substring(0, 9));
         Assert.Equal("img_light", ball.Find("ball_light").GetComponent<SpriteRenderer>().sprite.name);
-        Assert.True(World.Logged("ball_skin_10002.prefab.bundle") || V.Pool<VAtlasPool>().IsLoaded("bundle_resources/assets/vatlases/ball_skin_10002.prefab.bundle"));
+        Assert.NotNull(V.Pool<VAtlasPool>().GetAsset("bundle_resources/assets/vatlases/ball_skin_10002.prefab.bundle"));
     }
 }

@@ -14,7 +14,7 @@ public class PlayTests
     static string Sprite(Transform ball) { return ball.Find("ball_emoji").GetComponent<SpriteRenderer>().sprite.name; }
 
     /// <summary>The balls linked to one ball: same type, trigger roots overlapping, directly or through others.</summary>
-    public static List<Transform> Chain(Transform start, List<Transform> balls)
+    internal static List<Transform> Chain(Transform start, List<Transform> balls)
     {
         var chain = new List<Transform> { start };
         for (int i = 0; i < chain.Count; i++)
@@ -24,7 +24,7 @@ public class PlayTests
         return chain;
     }
 
-    public static void StartPlaying(object prefs = null, int seed = 1)
+    internal static void StartPlaying(object prefs = null, int seed = 1)
     {
         World.Start(prefs ?? new { HasGuided = 1 }, seed);
         World.Click("button_play", 5);
@@ -55,7 +55,7 @@ public class PlayTests
         Program.Tap(target.name);
         World.Wait(0.1f);
 
-        Assert.Empty(Balls().Where(b => chain.Contains(b.name)));
+        Assert.DoesNotContain(Balls(), b => chain.Contains(b.name));
         Assert.Equal(GamingLogicMgr.GetScoreByBallCount(chain.Count).ToString(), World.Text("text_score"));
         // The refill: fewer popped balls bring more new ones (one popped brings four).
         Assert.Equal(30 - chain.Count + (5 - chain.Count), Balls().Count);
@@ -87,7 +87,7 @@ public class PlayRuleTests
         Program.Tap(target.name);
         World.Wait(0.2f);
 
-        Assert.Empty(Balls().Where(b => ofType.Contains(b.name)));
+        Assert.DoesNotContain(Balls(), b => ofType.Contains(b.name));
         Assert.Equal(30 - ofType.Count, Balls().Count);
         Assert.Equal(GamingLogicMgr.GetScoreByBallCount(ofType.Count), Logic.GamingScore);
         Assert.Equal("COMBO X" + ofType.Count, World.Text("text_blast"));

@@ -20,8 +20,6 @@ namespace Dalmevia
             _poolName = poolName;
         }
 
-        public string poolName { get { return _poolName; } }
-
         /// <summary>
         /// 池子在场景中的节点, 挂在 VPoolModule 的根节点下
         /// </summary>
@@ -47,11 +45,6 @@ namespace Dalmevia
         /// 主资源的 bundle 是否缓存
         /// </summary>
         protected virtual bool saveMainAssetBundle { get { return false; } }
-
-        public bool IsLoaded(string shortPath)
-        {
-            return _path2Asset.ContainsKey(shortPath);
-        }
 
         public Object GetAsset(string shortPath)
         {

@@ -14,8 +14,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float farClipPlane = 1000f;
-        public float nearClipPlane = 0.3f;
-        public float depth;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -95,10 +93,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public float gravityScale = 1f;
-        public float mass = 1f;
-        public Vector2 velocity;
-        public bool simulated = true;
-        public bool isKinematic;
     }
 
     public class Collider2D : Behaviour
@@ -275,8 +269,6 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour
     {
-        public static float volume = 1f;
-        public static bool pause;
     }
 
     /// <summary>Keeps its play state and time; no sound is made.</summary>
@@ -285,15 +277,12 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake;
         [NonSerialized] bool playing, paused;
-        [NonSerialized] float delay;
         public float time { get; set; }
         public bool isPlaying { get { return playing && !paused; } }
 
-        public void Play() { playing = true; paused = false; time = 0; delay = 0; }
-        public void PlayDelayed(float seconds) { Play(); delay = seconds; }
+        public void Play() { playing = true; paused = false; time = 0; }
         public void Stop() { playing = paused = false; time = 0; }
         public void Pause() { paused = true; }
         public void UnPause() { paused = false; }
@@ -302,7 +291,6 @@ namespace UnityEngine
         {
             if (!isPlaying) return;
             float dt = Time.unscaledDeltaTime;
-            if (delay > 0) { delay -= dt; return; }
             time += dt;
             float length = clip == null ? 0 : clip.length;
             if (time >= length)

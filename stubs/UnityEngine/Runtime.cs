@@ -26,7 +26,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get { return 0.02f; } }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         static float _deltaTime;
@@ -123,7 +122,6 @@ namespace UnityEngine
                 return dir;
             }
         }
-        public static bool isQuitting { get { return quitRequested; } }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 
