@@ -22,11 +22,7 @@ public sealed class LoopbackCdn : IDisposable
     {
         CopyDir(Path.Combine(Application.streamingAssetsPath, "android"), Path.Combine(Root, "android"));
         File.WriteAllText(Path.Combine(Root, "android/config.ini"), "WWW_SYNC_NUM=30");
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        Url = "http://127.0.0.1:" + port + "/";
+        Url = "http://127.0.0.1:" + World.FreePort() + "/";
         listener.Prefixes.Add(Url);
         listener.Start();
         new Thread(Serve) { IsBackground = true }.Start();
@@ -125,11 +121,7 @@ public class CdnTests
     [Fact]
     public void ServerDownRetriesAndStartsFromThePackagedAssets()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        WithConfig("UPDATE_MODE=Request\nCDN=http://127.0.0.1:" + port + "/", () =>
+        WithConfig("UPDATE_MODE=Request\nCDN=http://127.0.0.1:" + World.FreePort() + "/", () =>
         {
             World.Start();
             Assert.True(World.IsOpen<HomePanel>());

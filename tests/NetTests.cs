@@ -106,10 +106,7 @@ public class NetTests
     {
         World.Start();
         VNetConnect net = Register();
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = World.FreePort();
         int failed = 0;
         V.ConnectsModule().onConnectFail += c => failed++;
         net.SetAddressInfo("127.0.0.1", port);

@@ -6,12 +6,12 @@ using Xunit;
 
 public class PlayTests
 {
-    static List<Transform> Balls()
+    internal static List<Transform> Balls()
     {
         return GameObject.Find("balls").transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).ToList();
     }
 
-    static string Sprite(Transform ball) { return ball.Find("ball_emoji").GetComponent<SpriteRenderer>().sprite.name; }
+    internal static string Sprite(Transform ball) { return ball.Find("ball_emoji").GetComponent<SpriteRenderer>().sprite.name; }
 
     /// <summary>The balls linked to one ball: same type, trigger roots overlapping, directly or through others.</summary>
     internal static List<Transform> Chain(Transform start, List<Transform> balls)
@@ -65,8 +65,8 @@ public class PlayTests
 public class PlayRuleTests
 {
     static GamingLogicMgr Logic { get { return V.Scene<NormalGamingScene>().GamingLogicMgr; } }
-    static List<Transform> Balls() { return GameObject.Find("balls").transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).ToList(); }
-    static string Sprite(Transform ball) { return ball.Find("ball_emoji").GetComponent<SpriteRenderer>().sprite.name; }
+    static List<Transform> Balls() { return PlayTests.Balls(); }
+    static string Sprite(Transform ball) { return PlayTests.Sprite(ball); }
     static void KillAllBut(params Transform[] keep)
     {
         foreach (var b in Balls().Where(b => !keep.Contains(b))) Logic.GetMgr<BallMgr>().OnBallDead(b.Find("ball_emoji").gameObject);

@@ -59,5 +59,15 @@ public static class World
 
     public static bool Logged(string part) { return UnityEngine.Debug.lines.Any(l => l.Contains(part)); }
 
+    /// <summary>A port on 127.0.0.1 that nothing listens on.</summary>
+    public static int FreePort()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
     public static JObject SavedPrefs() { return JObject.Parse(File.ReadAllText(Path.Combine(DataDir, "playerprefs.json"))); }
 }

@@ -556,7 +556,9 @@ namespace Dalmevia
             }
             catch
             {
-                if (item.client.Equals(_tcpClient))
+                // ManaulClose marks the client closed before closing it, so its own close is not
+                // reported again.
+                if (item.client.Equals(_tcpClient) && _state != EClientState.NotConnect)
                 {
                     _state = EClientState.Closing;
                     MakeNetworkMessage(MsgID.CLIENT_DISCONNECT);
