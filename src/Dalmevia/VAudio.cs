@@ -106,6 +106,8 @@ namespace Dalmevia
             }
             else if (_state != EAudioState.InsideSleeping)
             {
+                // 加载中的片段不再播放
+                _attachIndex++;
                 _source.Stop();
                 _state = EAudioState.Sleeping;
             }
