@@ -259,7 +259,7 @@ namespace UnityEngine
             foreach (var c in src._components)
             {
                 if (c._destroyed) continue;
-                Component copy = c is Transform ? NewComponent(dst, c.GetType()) : NewComponent(dst, c.GetType());
+                Component copy = NewComponent(dst, c.GetType());
                 map[c] = copy;
                 pairs.Add((c, copy));
             }
@@ -282,7 +282,6 @@ namespace UnityEngine
 
         static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
-            bool standIn = from.GetType().Assembly == typeof(StandIn).Assembly;
             for (Type t = from.GetType(); t != null && t != typeof(object); t = t.BaseType)
             {
                 bool ownAssembly = t.Assembly == typeof(StandIn).Assembly;
