@@ -10,8 +10,8 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public delegate void TweenCallback<in T>(T value);
 
-    public enum Ease { Unset = 0, Linear = 1, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad }
-    public enum ScrambleMode { None = 0, All, Uppercase, Lowercase, Numerals, Custom }
+    public enum Ease { Linear = 1, OutQuad = 6 }
+    public enum ScrambleMode { None = 0, Numerals = 4 }
 
     public abstract class Tween
     {
@@ -26,16 +26,7 @@ namespace DG.Tweening
         internal float Eased(float p)
         {
             p = Mathf.Clamp01(p);
-            switch (ease)
-            {
-                case Ease.Linear: return p;
-                case Ease.InSine: return 1 - (float)Math.Cos(p * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(p * Math.PI / 2);
-                case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * p) - 1);
-                case Ease.InQuad: return p * p;
-                case Ease.InOutQuad: return p < 0.5f ? 2 * p * p : 1 - 2 * (1 - p) * (1 - p);
-                default: return 1 - (1 - p) * (1 - p);
-            }
+            return ease == Ease.Linear ? p : 1 - (1 - p) * (1 - p);
         }
 
         internal void Finish()
@@ -182,7 +173,7 @@ namespace DG.Tweening
             });
         }
 
-        /// <summary>Reveals the text from the left; with a scramble mode the rest shows random characters.</summary>
+        /// <summary>Reveals the text from the left; with Numerals the rest shows random digits.</summary>
         public static Tweener DOText(this Text target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
         {
             endValue = endValue ?? string.Empty;
@@ -193,7 +184,7 @@ namespace DG.Tweening
                 string rest = string.Empty;
                 if (scrambleMode != ScrambleMode.None)
                 {
-                    string pool = scrambleMode == ScrambleMode.Numerals ? "0123456789" : scrambleMode == ScrambleMode.Custom && !string.IsNullOrEmpty(scrambleChars) ? scrambleChars : "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+                    const string pool = "0123456789";
                     var chars = new char[endValue.Length - shown];
                     for (int i = 0; i < chars.Length; i++) chars[i] = pool[UnityEngine.Random.Range(0, pool.Length)];
                     rest = new string(chars);
