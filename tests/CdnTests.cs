@@ -59,11 +59,12 @@ public sealed class LoopbackCdn : IDisposable
 
     public string[] TakeRequests() { lock (Requests) { var all = Requests.ToArray(); Requests.Clear(); return all; } }
 
-    /// <summary>Changes a bundle on the server and gives it a new hash in the server's manifest.</summary>
-    public void Change(string bundle)
+    /// <summary>Changes a bundle on the server (a text in it, or only its bytes) and gives it a new hash in the server's manifest.</summary>
+    public void Change(string bundle, string from = null, string to = null)
     {
         string dir = Path.Combine(Root, "android/bundle_resources");
-        File.AppendAllText(Path.Combine(dir, bundle), " ");
+        string text = File.ReadAllText(Path.Combine(dir, bundle));
+        File.WriteAllText(Path.Combine(dir, bundle), from == null ? text + " " : text.Replace(from, to));
         var manifest = JObject.Parse(File.ReadAllText(Path.Combine(dir, "bundle_resources")));
         var entry = manifest["assets"][0]["bundles"].First(b => (string)b["name"] == bundle);
         entry["hash"] = Guid.NewGuid().ToString("N");
@@ -85,14 +86,16 @@ public class CdnTests
     }
 
     [Fact]
-    public void RequestModeReadsServerConfigCachesTheCdnSetThenFetchesOnlyWhatChanged()
+    public void RequestModeReadsServerConfigCachesTheCdnSetThenFetchesOnlyWhatChangedAndStartsFromTheCacheWhenTheServerIsDown()
     {
         using (var cdn = new LoopbackCdn())
         {
+            cdn.Change("assets/vxlsxassets/text.asset.bundle", "\"PLAY\"", "\"PLAY NOW\"");
             WithConfig("UPDATE_MODE=Request\nCDN=" + cdn.Url, () =>
             {
                 World.Start();
                 Assert.True(World.IsOpen<HomePanel>());
+                Assert.Equal("PLAY NOW", World.Text("button_play_text"));
                 Assert.Equal(30, V.GameConfig().www_max_num);
                 var first = cdn.TakeRequests();
                 Assert.Contains("/android/config.ini", first);
@@ -114,6 +117,12 @@ public class CdnTests
                 var third = cdn.TakeRequests();
                 Assert.Contains("/android/bundle_resources/assets/vpanels/shop_panel.prefab.bundle", third);
                 Assert.DoesNotContain("/android/bundle_resources/assets/vpanels/home_panel.prefab.bundle", third);
+
+                cdn.Dispose();
+                World.Restart();
+                Assert.True(World.IsOpen<HomePanel>());
+                Assert.Equal("PLAY NOW", World.Text("button_play_text"));
+                Assert.Empty(cdn.TakeRequests());
             });
         }
     }

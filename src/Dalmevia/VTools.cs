@@ -83,7 +83,13 @@ namespace Dalmevia
             {
                 V.Pool<VMainfestPool>().project2manifest.TryGetValue(project, out manifest);
             }
-            VBundleInfo main = new VBundleInfo(bundleName, manifest != null ? manifest.GetAssetBundleHash(bundleName) : default(Hash128), null);
+            // Manifest 自己按最后一套完整资源的版本号请求, 这样能从缓存取到
+            Hash128 hash = manifest != null ? manifest.GetAssetBundleHash(bundleName) : default(Hash128);
+            if (manifest == null && VMainfestPool.project2manifestPath.ContainsValue(shortPath))
+            {
+                hash = new Hash128((uint)PlayerPrefs.GetInt(EPlayerPrefs.Valid_full_manifest_version_code.ToString(), 0), 0, 0, 0);
+            }
+            VBundleInfo main = new VBundleInfo(bundleName, hash, null);
             main.shortPath = shortPath;
             list.Add(main);
             if (manifest != null)
