@@ -72,6 +72,42 @@ public class FrameworkTests
         {
             File.Move(file + ".away", file);
         }
+
+        // A bundle asked for as cached and, while it loads, again as a dependency stays only in
+        // the cache, so the idle release of dependencies leaves it loaded.
+        string line = "bundle_resources/assets/vmodels/dead_line.prefab.bundle";
+        V.LoadModule().LoadBundle(VTools.GetAssetDependInfoList(line)[0], null, false, true, true);
+        V.LoadModule().LoadBundle(VTools.GetAssetDependInfoList(line)[0], null, true);
+        World.Wait(2);
+        Assert.Null(V.LoadModule().GetDependBundle(line));
+        Assert.True(V.LoadModule().GetCacheBundle(line).bundle != null);
+    }
+
+    [Fact]
+    public void GameMachineEntersTheCacheStateAgainComparesVersionsAndEndsALoadThatCannotStart()
+    {
+        World.Start();
+        var machine = V.GameMachine<VGameMachine>();
+        bool? cached = null;
+        machine.Enter<VPackAssetsCacheState>(new VGameStateArgs(ok => cached = ok, 0, 1));
+        World.Wait(2);
+        Assert.True(cached);
+
+        var a = ScriptableObject.CreateInstance<VAssetsVersionInfo>();
+        var b = ScriptableObject.CreateInstance<VAssetsVersionInfo>();
+        a.supportMinVersionCode = "2.0";
+        b.supportMinVersionCode = "1.5";
+        Assert.True(a > b);
+        Assert.True(b < a);
+        Assert.False(b > a);
+        Assert.False(a < b);
+
+        // A loader that is not the registered one cannot start, so loading ends with false.
+        bool? loaded = null;
+        machine.Enter<VLoadingState>(new LoadingStateArgs(new VSingleSceneLoader(), ok => loaded = ok));
+        World.Wait(1);
+        Assert.False(loaded);
+        Assert.False(machine.isInState<VLoadingState>());
     }
 
     [Fact]
@@ -86,5 +122,17 @@ public class FrameworkTests
         Assert.Equal(EAudioState.Playing, unit.state);
         for (int i = 0; i < 30; i++) { StandIn.Frame(StandIn.FrameTime); unit.DoUpdate(); }
         Assert.Equal(EAudioState.Sleeping, unit.state);
+
+        // With except set and the music's id, the effects pause or stop and the music plays on.
+        V.AudioModule().Play(20001);
+        V.AudioModule().Play(10004);
+        World.Wait(0.2f);
+        System.Func<int> playing = () => StandIn.Objects.SelectMany(g => g.GetComponents<AudioSource>()).Count(s => s.isPlaying);
+        Assert.Equal(2, playing());
+        V.AudioModule().Pause(20001, true);
+        Assert.Equal(EAudioState.Playing, V.AudioModule().currentMusic.state);
+        Assert.Equal(1, playing());
+        V.AudioModule().Clean(20001, true);
+        Assert.Equal(EAudioState.Playing, V.AudioModule().currentMusic.state);
     }
 }

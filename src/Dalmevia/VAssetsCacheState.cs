@@ -182,6 +182,7 @@ namespace Dalmevia
                     else
                     {
                         webRequest.Abort();
+                        webRequest.Dispose();
                     }
                 }
                 webRequest = null;
@@ -305,6 +306,9 @@ namespace Dalmevia
                 _isFullAsset = true;
 
                 _hasNewAssetCache = false;
+                // 再次进入时清掉上一次的结果
+                _project2VersionInfoDict.Clear();
+                _project2MainfestDict.Clear();
                 CacheVersionInfo();
                 this._enterStartDTime = DateTime.UtcNow;
                 return true;

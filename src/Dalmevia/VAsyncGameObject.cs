@@ -94,9 +94,10 @@ namespace Dalmevia
         private void OnGameObjectLoadComplete(string shortPath, GameObject instance, params object[] args)
         {
 
-            // A load that ends after destruction, or after the path has changed, is handed
-            // straight back to the pool so the pooled instance is not lost.
-            if (!isDestroyed && shortPath == _asyncBundlePath)
+            // A load that ends after destruction, after the path has changed, or after an earlier
+            // request for the same path already set the model, is handed straight back to the
+            // pool so the pooled instance is not lost.
+            if (!isDestroyed && shortPath == _asyncBundlePath && _asyncGameObject == null)
             {
                 _asyncGameObject = instance;
 

@@ -157,13 +157,13 @@ namespace Dalmevia
             }
         }
         /// <summary>
-        /// A music id is matched first and returns early. Otherwise it acts on that row's effects,
-        /// or, with except set, on every effect group except that id. The same shape is used by
+        /// Without except, a music id is matched first and returns early. Otherwise it acts on that
+        /// row's effects, or, with except set, on every effect group except that id. The same shape is used by
         /// Resume and Stop.
         /// </summary>
         public void Pause(int configID, bool except = false)
         {
-            if (_currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
+            if (!except && _currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
             {
                 _currentMusic.Pause();
                 return;
@@ -196,7 +196,7 @@ namespace Dalmevia
         }
         public void Resume(int configID, bool except = false)
         {
-            if (_currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
+            if (!except && _currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
             {
                 _currentMusic.Resume();
                 return;
@@ -228,7 +228,7 @@ namespace Dalmevia
         }
         public void Stop(int configID, bool except = false)
         {
-            if (_currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
+            if (!except && _currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
             {
                 _currentMusic.Stop();
                 return;

@@ -60,7 +60,7 @@ namespace Dalmevia {
 					this._progress_bar.value = Mathf.RoundToInt(this._currentRate * 100)/100.0f;
 				}
 				if (this._progress_text != null) {
-					this._progress_text.text = (this._progress_bar.value * 100)+"%";
+					this._progress_text.text = Mathf.RoundToInt(this._currentRate * 100)+"%";
 				}
 			}
 		}

@@ -42,6 +42,7 @@ namespace Dalmevia {
                         if (temp_rV < temp_tV) {
                             return false;
                         }
+                        return true;
                     }
                 }
                 // Equal versions return false, so neither > nor < holds between them.
@@ -87,6 +88,7 @@ namespace Dalmevia {
                         if (temp_rV > temp_tV) {
                             return false;
                         }
+                        return true;
                     }
                 }
                 if (sameVersion) { 
@@ -374,7 +376,7 @@ namespace Dalmevia {
                 case EConfig.TIME_SCALE:
                     // Parsed with the current culture; a failed parse falls back to 1. The value
                     // is applied to Time.timeScale immediately.
-                    if (!float.TryParse(value, out time_scale)) {
+                    if (!float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out time_scale)) {
                         time_scale = 1f;
                     }
                     Time.timeScale = time_scale;
@@ -405,7 +407,7 @@ namespace Dalmevia {
                     break;
                 case EConfig.REQUEST_MIN_ASSET_VERSION_INFO:
                     // Each occurrence of the key replaces the previous requirement.
-                    requestMinAssetVersionInfo = new VAssetsVersionInfo();
+                    requestMinAssetVersionInfo = ScriptableObject.CreateInstance<VAssetsVersionInfo>();
                     requestMinAssetVersionInfo.supportMinVersionCode = value;
                     break;
             }

@@ -360,7 +360,7 @@ namespace Dalmevia
                             _path2CacheBundle.Add(info.bundleInfo.shortPath, info);
                         }
                     }
-                    else if (!info.asDepend && waitInfo.asDepend)
+                    else if (!info.cacheBundle && !info.asDepend && waitInfo.asDepend)
                     {
                         info.asDepend = true;
                         if (GetDependBundle(info.bundleInfo.shortPath) == null)

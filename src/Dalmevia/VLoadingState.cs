@@ -108,7 +108,7 @@ namespace Dalmevia
                     if (!V.SceneLoaderModule<VSceneLoadModule>().EnterLoading(_loadingStateArgs.loader, _loadingStateArgs.sceneBundlePath, _loadingStateArgs.scene, _loadingStateArgs.args))
                     {
                         Debug.LogError("进入 " + _loadingStateArgs.loader.GetType() + " 失败……");
-                        _phase = EStatePhase.Complete;
+                        _phase = EStatePhase.Break;
                     }
                 }
                 else if (_loadingStateArgs.loader.progress == 1)
@@ -134,8 +134,8 @@ namespace Dalmevia
 
         public override bool DoLeave(VState nextState)
         {
-            // Leaving waits until the loader finishes, even when starting the load failed.
-            if (null != _loadingStateArgs && _loadingStateArgs.loader.progress != 1)
+            // Leaving waits until the loader finishes, unless starting the load failed.
+            if (null != _loadingStateArgs && _loadingStateArgs.loader.progress != 1 && _phase != EStatePhase.Break)
             {
                 return false;
             }

@@ -376,8 +376,8 @@ namespace Dalmevia {
 
 			//子界面
 			for (int i = 0; i < this._subPanels.Count; i++) {
-				if (this._subPanels [i].isOpened || this._subPanels [i].isOpening) {
-					this._subPanels [i].Opened ();
+				if (this._subPanels [i].isClosed || this._subPanels [i].isClosing) {
+					this._subPanels [i].Closed ();
 				}
 			}
 		}

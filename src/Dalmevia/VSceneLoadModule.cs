@@ -46,12 +46,12 @@ namespace Dalmevia
         }
 
         /// <summary>
-        /// Returns true without re-entering if this loader is already current.
+        /// Returns true without re-entering if this loader is already current and still loading.
         /// </summary>
         public bool EnterLoading<T>(string sceneBundlePath_ = "",VScene enterScene_ =null, params object[] args_) where T:VMultBatchLoader ,new()
         {
             T logic = V.SceneLoader<T>();
-            if (logic != _currentLoader)
+            if (logic != _currentLoader || logic.progress == 1)
             {
                 if (logic.Enter(sceneBundlePath_,enterScene_,args_))
                 {

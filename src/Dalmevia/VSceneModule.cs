@@ -30,9 +30,7 @@ namespace Dalmevia {
 		/// <param name="loader">加载器</param>
 		/// <param name="args_">参数</param>
 		public bool EnterScene<T>(VSceneLoader loader, params object[] args_) where T : VScene, new() {
-			// The caller's arguments are not forwarded; the scene always enters with an empty
-			// argument list.
-			return this.EnterScene(V.Scene<T>(),loader,new object[0]);
+			return this.EnterScene(V.Scene<T>(),loader,args_);
 		}
 
 		/// <summary>

@@ -123,7 +123,7 @@ namespace Dalmevia
         {
             try
             {
-                return System.Convert.ToSingle(s);
+                return System.Convert.ToSingle(s, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch
             {

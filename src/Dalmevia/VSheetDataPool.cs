@@ -111,15 +111,13 @@ namespace Dalmevia
                     //子类型依然可以统计并返回，这为了直接获取BaseClass，而数据表为它的子类的情况考虑
                     foreach (KeyValuePair<System.Type, Dictionary<string, ScriptableObject>> kvp in _allStaticAssetDict)
                     {
-                        // As above, the first matching type ends the search, even when it lacks
-                        // this sheet name.
+                        // Every matching type is searched until one holds this sheet name.
                         if (kvp.Key == assetType || kvp.Key.IsSubclassOf(assetType))
                         {
                             if (kvp.Value.ContainsKey(sheetName))
                             {
                                 return kvp.Value[sheetName] as T;
                             }
-                            return null;
                         }
                     }
                 }

@@ -197,7 +197,7 @@ namespace Dalmevia {
             if (_trunkState != null && (_trunkState.GetType() == targetType || _trunkState.GetType().IsSubclassOf(targetType))) {
                 if (_trunkState.DoLeave(null)) {//匹配到目标主状态则立即结束并跳出
                     //通知 状态离开
-                    this._changeStateList.Add(targetType);
+                    this._changeStateList.Add(_trunkState.GetType());
                     this._stateMarkList.Add(false);
                     _trunkState = null;
                     return true;
@@ -211,7 +211,7 @@ namespace Dalmevia {
                     if (type == targetType || type.IsSubclassOf(targetType)) {
                         if (_branchStates[i].DoLeave(null)) {
                             //通知 状态离开
-                            this._changeStateList.Add(targetType);
+                            this._changeStateList.Add(type);
                             this._stateMarkList.Add(false);
                             _branchStates.RemoveAt(i);
                             return true;
@@ -322,8 +322,8 @@ namespace Dalmevia {
                 // A Leave in the previous step removed a branch and shifted the rest left;
                 // stepping back one reaches the element now at the freed index. Example: three
                 // branches and the one at 0 leaves; on the next pass i=1 becomes 0 and count
-                // becomes 2.
-                if (count!= _branchStates.Count) {
+                // becomes 2. A branch entered during this loop is updated from the next frame.
+                if (count > _branchStates.Count) {
                     i--;
                     count--;
                 }
@@ -349,7 +349,7 @@ namespace Dalmevia {
                 _trunkState.DoFixedUpdate();
             }
             for (int i = 0, count = _branchStates.Count; i < count; i++) {
-                if (count != _branchStates.Count) {
+                if (count > _branchStates.Count) {
                     i--;
                     count--;
                 }
@@ -365,7 +365,7 @@ namespace Dalmevia {
                 _trunkState.DoLateUpdate();
             }
             for (int i = 0, count = _branchStates.Count; i < count; i++) {
-                if (count != _branchStates.Count) {
+                if (count > _branchStates.Count) {
                     i--;
                     count--;
                 }
@@ -381,7 +381,7 @@ namespace Dalmevia {
                 _trunkState.DoOnGUI();
             }
             for (int i = 0, count = _branchStates.Count; i < count; i++) {
-                if (count != _branchStates.Count) {
+                if (count > _branchStates.Count) {
                     i--;
                     count--;
                 }

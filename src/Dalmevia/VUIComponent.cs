@@ -24,8 +24,7 @@ namespace Dalmevia {
 				this._rectTf = this._gameObject.transform as RectTransform;
 			}
 
-			// The language handler is subscribed here and removed in the finalizer, so the config
-			// event keeps this object reachable until then.
+			// The language handler is subscribed here and removed in DoDestroy.
 			VEntry.instance.config.onLanguageChange += this.UpdateLanguage;
 		}
 
@@ -34,6 +33,11 @@ namespace Dalmevia {
 
 		~VUIComponent() {
 			VEntry.instance.config.onLanguageChange -= this.UpdateLanguage;
+		}
+
+		public override void DoDestroy () {
+			VEntry.instance.config.onLanguageChange -= this.UpdateLanguage;
+			base.DoDestroy ();
 		}
 
 		/// <summary>
