@@ -220,7 +220,7 @@ public class AdjustSdk : XSingleton<AdjustSdk>
     private bool AddAdjustEventRecord(string str)
     {
         string _AdjustEventRecord = AdjustEventRecord;
-        if (!string.IsNullOrEmpty(str) && !_AdjustEventRecord.Contains(str))
+        if (!string.IsNullOrEmpty(str) && !(_AdjustEventRecord + ",").Contains("," + str + ","))
         {
             // The record is a comma-joined list with a leading comma, e.g. ",a,b".
             string curentId = _AdjustEventRecord + ("," + str);

@@ -137,6 +137,7 @@ public class DeadLine : VSyncGamObject
         {
             _rollTween.Kill();
             _rollTween = null;
+            _spriteRenderer.size = new Vector2(MIN_WARNING_LENGTH, _spriteRenderer.size.y);
         }
 
     }

@@ -249,10 +249,11 @@ public class GameOverPanel : VPanel
      
 
         // Counts the slider from 5 to 0 over 5s; SetUpdate(true) lets it run while the game is
-        // paused. The countdown sound is played on every update tick.
+        // paused. The countdown sound plays each time the value passes a whole second.
         _deadCountDownTween = DOVirtual.Float(_count_down_slider.maxValue, 0, _count_down_slider.maxValue, (value) =>
           {
-              V.AudioModule().Play((int)BasicAudioId.Countdown);
+              if ((int)value != (int)_count_down_slider.value)
+                  V.AudioModule().Play((int)BasicAudioId.Countdown);
               _count_down_slider.value = value;
           }).SetEase(Ease.Linear).SetUpdate(true).OnComplete(()=> {
 

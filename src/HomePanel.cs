@@ -94,6 +94,8 @@ public class HomePanel : VPanel {
                 int originalCoin = (int)args[1];
                 int toAddCoin = (int)args[2];
                 PlayCoinAddAnimation(originalCoin, toAddCoin);
+            } else {
+                _text_money.text = PlayerInfoData.Instance.PlayerCoin.ToString();
             }
         } else {
             _text_money.text = PlayerInfoData.Instance.PlayerCoin.ToString();

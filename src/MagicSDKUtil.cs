@@ -200,7 +200,7 @@ public static class MagicSDKUtil
             return;
         }
         double interStitialNumber = 0.0;
-        interStitialNumber = System.Convert.ToDouble(str_interstitial_number);
+        interStitialNumber = System.Convert.ToDouble(str_interstitial_number, System.Globalization.CultureInfo.InvariantCulture);
         Debug.Log("AD_INTERSTITIAL number = " + interStitialNumber);
 
         // 0 disables the ad. Below 1 the value is a chance per call: 0.3 shows about 30% of the
@@ -258,7 +258,7 @@ public static class MagicSDKUtil
             return;
         }
         double interStitialNumber = 0.0;
-        interStitialNumber = System.Convert.ToDouble(str_interstitial_number);
+        interStitialNumber = System.Convert.ToDouble(str_interstitial_number, System.Globalization.CultureInfo.InvariantCulture);
         Debug.Log(paramsKey + " number = " + interStitialNumber);
 
         if (interStitialNumber != 0)
@@ -435,9 +435,8 @@ public static class MagicSDKUtil
         if (rate_pop != 0 && playTrack >= rate_pop)
         {
             string rate_pop_type = MagicSDKUtil.ParseUMengOnlineConfig(onlineParams, MagicSDKUtil.RATE_POP_TYPE);
-            // rate_pop_type must be numeric here. An absent key yields the empty string, on which
-            // Convert.ToInt32 throws FormatException.
-            int popType = System.Convert.ToInt32(rate_pop_type);
+            // An absent rate_pop_type yields the empty string and counts as type 0.
+            int popType = string.IsNullOrEmpty(rate_pop_type) ? 0 : System.Convert.ToInt32(rate_pop_type);
             if (popType == 1)
             {
                 // The five-star panel is requested only for type 1 and only when the check switch

@@ -91,7 +91,17 @@ public class RoundTests
         var slider = World.Find("count_down_slider").GetComponent<Slider>();
         Assert.Equal(5f, slider.maxValue);
         Assert.InRange(slider.value, 3.5f, 4.5f);
-        Assert.Contains(StandIn.Objects, g => g.GetComponent<AudioSource>() != null && g.GetComponent<AudioSource>().clip != null && g.GetComponent<AudioSource>().clip.name == "countdown");
+        // The countdown ticks once a second, not on every frame.
+        int ticks = 0;
+        bool was = false;
+        for (int i = 0; i < 120; i++)
+        {
+            StandIn.Frame(StandIn.FrameTime);
+            bool now = StandIn.Objects.Any(g => g.GetComponent<AudioSource>() != null && g.GetComponent<AudioSource>().clip != null && g.GetComponent<AudioSource>().clip.name == "countdown" && g.GetComponent<AudioSource>().isPlaying);
+            if (now && !was) ticks++;
+            was = now;
+        }
+        Assert.Equal(2, ticks);
 
         World.Click("button_watch_ad");
         Assert.False(World.IsOpen<GameOverPanel>());
