@@ -63,10 +63,17 @@ public class NetTests
 
         VReadMessage received = null;
         net.AddOnMessageHandler(Dalmevia.MsgID.ERIC_TEST, m => received = m, false);
+        // The module routes no id to a connection, so registering through it adds nothing.
+        V.ConnectsModule().AddOnMessageHandler(Dalmevia.MsgID.ERIC_TEST, m => received = null, false);
         byte[] reply = Frame(Dalmevia.MsgID.ERIC_TEST, new byte[] { 1, 2, 3 });
         stream.Write(reply, 0, reply.Length);
         Assert.True(RunUntil(() => received != null));
         Assert.Equal(Dalmevia.MsgID.ERIC_TEST, received.messageID);
+        // A frame with an empty body arrives as a message too.
+        received = null;
+        byte[] empty = Frame(Dalmevia.MsgID.ERIC_TEST, new byte[0]);
+        stream.Write(empty, 0, empty.Length);
+        Assert.True(RunUntil(() => received != null));
 
         // A request whose reply comes clears its wait: no no-response later.
         received = null;
@@ -99,6 +106,26 @@ public class NetTests
         Assert.True(RunUntil(() => disconnected == 1));
         Assert.Equal(EClientState.NotConnect, net.state);
         listener.Stop();
+
+        // A request sent while the connection is still being made does not end that attempt:
+        // a full backlog holds the handshake until the queued connection is accepted.
+        var slow = new TcpListener(IPAddress.Loopback, 0);
+        slow.Start(0);
+        int slowPort = ((IPEndPoint)slow.LocalEndpoint).Port;
+        var queued = new TcpClient("127.0.0.1", slowPort);
+        net.SetAddressInfo("127.0.0.1", slowPort);
+        net.Connect(1);
+        Assert.Equal(EClientState.Connecting, net.state);
+        net.SendMessage(Dalmevia.MsgID.ERIC_TEST, Dalmevia.MsgID.ERIC_TEST, new EmptyMsg());
+        StandIn.Frame(StandIn.FrameTime);
+        Assert.Equal(1, disconnected);
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(slow.Server.Poll(5000000, SelectMode.SelectRead));
+            slow.AcceptTcpClient();
+        }
+        Assert.True(RunUntil(() => connected == 3));
+        slow.Stop();
     }
 
     [Fact]

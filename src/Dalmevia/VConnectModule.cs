@@ -170,9 +170,12 @@ namespace Dalmevia
                 return;
             }
 
-            // Nothing here checks the connection for null before the handler is registered on it.
+            // As in SendMessage, an id with no connection registers nothing.
             var client = GetClientByMsgID(messageID);
-            client.AddOnMessageHandler(messageID, handler, isRequest);
+            if (client != null)
+            {
+                client.AddOnMessageHandler(messageID, handler, isRequest);
+            }
         }
 
         /// <summary>
@@ -267,9 +270,9 @@ namespace Dalmevia
 									// A wait id of 0 marks a one-way message queued by the
 									// two-argument SendMessage.
 									if(msgInfo.waitId != (MsgID)0){
-                        // This call passes only into the bOpenCircle parameter, so the resent
-                        // request always uses the default only of false.
-                        SendMessage(msgInfo.resendID, msgInfo.waitId, msgInfo.msg, msgInfo.only);
+                        // The queue does not keep bOpenCircle, so the resent request uses its
+                        // default and keeps only.
+                        SendMessage(msgInfo.resendID, msgInfo.waitId, msgInfo.msg, true, msgInfo.only);
                     }else{					
                         SendMessage(msgInfo.resendID, msgInfo.msg);
                     }

@@ -128,8 +128,10 @@ namespace Dalmevia
             UpdateReceive();
             UpdateSend();
 
-            // The timer is cleared before reconnecting, because Connect sets up a new one.
-            if (_delayCheckTimer != null && _delayCheckTimer.IsExpired(false))
+            // The timer is cleared before reconnecting, because Connect sets up a new one. It is read
+            // once, because a connect callback on a socket thread may clear it meanwhile.
+            VTimer delayCheckTimer = _delayCheckTimer;
+            if (delayCheckTimer != null && delayCheckTimer.IsExpired(false))
             {
                 _delayCheckTimer = null;
                 if (_state != EClientState.Connected)
@@ -266,8 +268,7 @@ namespace Dalmevia
                     //2个字节 数据长度
                     //N个字节数据
                     byte[] msg = _sendMessageList[i].Msg;
-                    // The cast to UInt16 caps the payload field at 65535. Longer bodies are not
-                    // split.
+                    // The payload field is a UInt16; SendMessage refuses longer bodies.
                     UInt16 length = (UInt16)msg.Length;   //包大小
                     UInt16 msgid = (UInt16)(int)_sendMessageList[i].messageID;
 
@@ -390,6 +391,12 @@ namespace Dalmevia
             {
                 MemoryStream stream = new MemoryStream();
                 Serializer.Serialize(stream, msg);
+                // 包头的长度只有 2 个字节, 更长的消息无法发送
+                if (stream.Length > UInt16.MaxValue)
+                {
+                    Debug.LogError("消息 " + wProtocolID + " 长度 " + stream.Length + " 超出 65535, 无法发送!");
+                    return;
+                }
                 _sendMessageList.Add(new VSendMessage(stream.ToArray(), wProtocolID));
             }
             else
@@ -445,8 +452,12 @@ namespace Dalmevia
                     VFailMessage failMessage = new VFailMessage(sendId, receiveId, msg, only);
                     _sendFailMessage.Add(failMessage);
                 }
-                _state = EClientState.NotConnect;
-                MakeNetworkMessage(MsgID.CLIENT_DISCONNECT);
+                // 正在连接时不打断这次连接
+                if (_state != EClientState.Connecting)
+                {
+                    _state = EClientState.NotConnect;
+                    MakeNetworkMessage(MsgID.CLIENT_DISCONNECT);
+                }
             }
             else
                 Debug.LogError("只允许发送 Protocol 定义的类型对象!");
@@ -523,13 +534,20 @@ namespace Dalmevia
             catch (SocketException e)
             {
                 Debug.LogError(GetType() + " 连接服务器失败 error " + e.Message);
-                _state = EClientState.NotConnect;
-                MakeNetworkMessage(MsgID.CLIENT_CONNECT_FAILED);
+                // A failure of a client already replaced by a retry does not touch the new one.
+                if (client.Equals(_tcpClient))
+                {
+                    _state = EClientState.NotConnect;
+                    MakeNetworkMessage(MsgID.CLIENT_CONNECT_FAILED);
+                }
             }
             catch
             {
-                _state = EClientState.NotConnect;
-                MakeNetworkMessage(MsgID.CLIENT_CONNECT_FAILED);
+                if (client.Equals(_tcpClient))
+                {
+                    _state = EClientState.NotConnect;
+                    MakeNetworkMessage(MsgID.CLIENT_CONNECT_FAILED);
+                }
             }
             finally
             {
@@ -599,9 +617,14 @@ namespace Dalmevia
                     item.current = 0;
                     item.state = RecvItemObject.EReadState.ReadData;
 
-                    item.client.GetStream().BeginRead(item.bufs, 0, length, OnEndRead, item);
+                    // 长度为 0 的消息没有包体, 不再读取, 直接交给下面处理
+                    if (length != 0)
+                    {
+                        item.client.GetStream().BeginRead(item.bufs, 0, length, OnEndRead, item);
+                        return;
+                    }
                 }
-                else if (item.state == RecvItemObject.EReadState.ReadData)
+                if (item.state == RecvItemObject.EReadState.ReadData)
                 {
                     MemoryStream stream = new MemoryStream(item.bufs);
                     BinaryReader reader = new BinaryReader(stream, Encoding.UTF8);
