@@ -62,9 +62,9 @@ public static class V
 
     #region UIModeule
 
-    public static T UIModule<T>() where T : VUIModule, new() { return VEntry.instance.GetModule<T>() as T; }
+    public static T UIModule<T>() where T : VUIModule, new() { return VEntry.instance.GetModule<T>(); }
 
-    public static VUIModule UIModule() { return VEntry.instance.GetModule<VUIModule>() as VUIModule; }
+    public static VUIModule UIModule() { return VEntry.instance.GetModule<VUIModule>(); }
 
     #endregion
 
@@ -149,7 +149,7 @@ public static class V
         UIModule<VUIModule>().OpenPanel<VOtherLoadingPanel>(false, delegate(VPanel obj)
         {
             // Progress runs from 0 to 1, because this path has no earlier launch stages.
-            GameMachine<VGameMachine>().Enter<VLoadingState>(new LoadingStateArgs((VMultBatchLoader)loader, scene, sceneBundlePath, cb, 0, 1, args));
+            GameMachine<VGameMachine>().Enter<VLoadingState>(new LoadingStateArgs(loader, scene, sceneBundlePath, cb, 0, 1, args));
         });
     }
     #endregion
@@ -160,7 +160,7 @@ public static class V
         // The progress bar starts after the pack, CDN and launch-loader stages that the launch
         // sequence already counted, so the bar continues rather than resetting.
         float start = VEntry.instance.packAssetProgressTotal + VEntry.instance.cdnAssetProgressTotal + VEntry.instance.launchLoaderProgressTotal;
-        GameMachine<VGameMachine>().Enter<VLoadingState>(new LoadingStateArgs((VMultBatchLoader)loader, scene, sceneBundlePath, cb, start, 1, args));
+        GameMachine<VGameMachine>().Enter<VLoadingState>(new LoadingStateArgs(loader, scene, sceneBundlePath, cb, start, 1, args));
     }
     #endregion
 

@@ -342,21 +342,20 @@ namespace Dalmevia {
                     if (fromRemote) {
                         break;
                     }
-                    string temp_x = value;
-                    if (temp_x.ToLower() == EUpdateMode.Request.ToString().ToLower()) {
+                    if (value.ToLower() == EUpdateMode.Request.ToString().ToLower()) {
                         assets_update_mode = EUpdateMode.Request;
                     }
-                    else if (temp_x.ToLower() == EUpdateMode.Auto.ToString().ToLower()) {
+                    else if (value.ToLower() == EUpdateMode.Auto.ToString().ToLower()) {
                         assets_update_mode = EUpdateMode.Auto;
                     }
-                    else if (temp_x.ToLower() == EUpdateMode.Wifi.ToString().ToLower()) {
+                    else if (value.ToLower() == EUpdateMode.Wifi.ToString().ToLower()) {
                         assets_update_mode = EUpdateMode.Wifi;
                     }
-                    else if (temp_x.ToLower() == EUpdateMode.Off.ToString().ToLower()) {
+                    else if (value.ToLower() == EUpdateMode.Off.ToString().ToLower()) {
                         assets_update_mode = EUpdateMode.Off;
                     }
                     else {
-                        Debug.LogWarning("无效的资源更新模式配置 " + temp_x);
+                        Debug.LogWarning("无效的资源更新模式配置 " + value);
                     }
                     break;
                 case EConfig.WWW_SYNC_NUM:

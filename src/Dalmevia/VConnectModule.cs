@@ -32,7 +32,7 @@ namespace Dalmevia
 
 			mTimer     = new VTimer( -1f );
 			mTimer.SetTimer( 10f );
-			mResendNum = (sbyte)1;
+			mResendNum = 1;
 		}
 
 		/// <summary>
@@ -269,7 +269,7 @@ namespace Dalmevia
 									
 									// A wait id of 0 marks a one-way message queued by the
 									// two-argument SendMessage.
-									if(msgInfo.waitId != (MsgID)0){
+									if(msgInfo.waitId != 0){
                         // The queue does not keep bOpenCircle, so the resent request uses its
                         // default and keeps only.
                         SendMessage(msgInfo.resendID, msgInfo.waitId, msgInfo.msg, true, msgInfo.only);

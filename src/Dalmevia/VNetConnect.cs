@@ -270,9 +270,8 @@ namespace Dalmevia
                     byte[] msg = _sendMessageList[i].Msg;
                     // The payload field is a UInt16; SendMessage refuses longer bodies.
                     UInt16 length = (UInt16)msg.Length;   //包大小
-                    UInt16 msgid = (UInt16)(int)_sendMessageList[i].messageID;
+                    UInt16 msgid = (UInt16)_sendMessageList[i].messageID;
 
-                    byte[] originalMsg;
                     byte[] encryptMsg = new byte[0];
 
                     if (V.ConnectsModule<VConnectModule>().encryptNetMsg && !_notEncryptReqMsgList.Contains(_sendMessageList[i].messageID))
@@ -281,9 +280,6 @@ namespace Dalmevia
                     }
                     else
                     {
-                        originalMsg = new byte[length];
-                        encryptMsg = new byte[length];
-                        msg.CopyTo(originalMsg, 0);
                         encryptMsg = msg;
                     }
 
@@ -650,7 +646,7 @@ namespace Dalmevia
                     item.bufs = new byte[4];
                     item.total = 4;
                     item.current = 0;
-                    item.msgid = (MsgID)0;
+                    item.msgid = 0;
                     item.state = RecvItemObject.EReadState.ReadHeader;
                     item.client.GetStream().BeginRead(item.bufs, 0, 4, OnEndRead, item);
                 }
@@ -687,7 +683,7 @@ namespace Dalmevia
                 this.total = total;
                 this.current = 0;
                 this.state = EReadState.ReadHeader;
-                this.msgid = (MsgID)0;
+                this.msgid = 0;
             }
         }
     }
