@@ -489,7 +489,7 @@ namespace Dalmevia
             {
                 // The version info asset name is the file name with its .bundle suffix and
                 // extension removed.
-                temp = new CacheUnit(kv.Key, Path.GetFileNameWithoutExtension(kv.Value.Replace(".bundle", string.Empty)), "assets/version.asset.bundle", _assets_root + kv.Value, new Hash128(_pre_version_info_version_code, 0, 0, 0));
+                temp = new CacheUnit(kv.Key, Path.GetFileNameWithoutExtension(kv.Value.Replace(VDefine.BUNDLE_SUFFIX, string.Empty)), VDefine.version_info_asset_bundle_name, _assets_root + kv.Value, new Hash128(_pre_version_info_version_code, 0, 0, 0));
                 _waitingCacheList.Add(temp);
             }
             _currentCheckTotalProgress = _waitingCacheList.Count;
@@ -583,7 +583,7 @@ namespace Dalmevia
                             {
                                 Debug.Log(GetType().ToString() + "> 需要缓存资源,url " + url + " hash128 " + hash128);
                             }
-                            temp = new CacheUnit(kv.Key, Path.GetFileNameWithoutExtension(bundle.Replace(".bundle", string.Empty)), bundle, url, hash128);
+                            temp = new CacheUnit(kv.Key, Path.GetFileNameWithoutExtension(bundle.Replace(VDefine.BUNDLE_SUFFIX, string.Empty)), bundle, url, hash128);
                             _waitingCacheList.Add(temp);
                         }
                     }

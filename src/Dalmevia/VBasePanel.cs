@@ -116,7 +116,7 @@ namespace Dalmevia {
 				this._canvasGroup.interactable = false;
 				this._canvasGroup.blocksRaycasts = false;
 
-				VTools.SetLayer(this._gameobject, 2, true);
+				VTools.SetLayer(this._gameobject, VDefine.Layer_IgnoreRaycast, true);
 
 				this._animator = this._gameobject.GetComponent<Animator>();
 				if (this._animator == null) {

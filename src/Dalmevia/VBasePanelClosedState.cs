@@ -10,7 +10,7 @@ namespace Dalmevia
 
         public override string triggerParams
         {
-            get { return "closed"; }
+            get { return VDefine.Closed; }
         }
 
         public override bool DoEnter(VState preState, VStateArgs stateArgs)

@@ -10,7 +10,7 @@ namespace Dalmevia
 
         public override string triggerParams
         {
-            get { return "closing"; }
+            get { return VDefine.Closing; }
         }
 
         public override bool DoEnter(VState preState, VStateArgs stateArgs)

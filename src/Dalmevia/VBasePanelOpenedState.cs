@@ -10,7 +10,7 @@ namespace Dalmevia
 
         public override string triggerParams
         {
-            get { return "opened"; }
+            get { return VDefine.Opened; }
         }
 
         public override bool DoEnter(VState preState, VStateArgs stateArgs)

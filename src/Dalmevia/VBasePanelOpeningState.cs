@@ -10,7 +10,7 @@ namespace Dalmevia
 
         public override string triggerParams
         {
-            get { return "opening"; }
+            get { return VDefine.Opening; }
         }
 
         public override bool DoEnter(VState preState, VStateArgs stateArgs)

@@ -198,7 +198,7 @@ namespace Dalmevia {
                     systemLanguage2StringDict.Add(item, item.ToString().ToLower());
                 }
             }
-            _local_config_file_path = Application.streamingAssetsPath + "/config.ini";
+            _local_config_file_path = Application.streamingAssetsPath + "/" + VDefine.config_file;
             Debug.Log("本机config.ini文件地址:" + _local_config_file_path);
 
             //游戏运行次数
@@ -258,7 +258,7 @@ namespace Dalmevia {
         public string server_config_file_path {
             get {
                 if (string.IsNullOrEmpty(_server_config_file_path) && !string.IsNullOrEmpty(server_asset_root_path)) {
-                    _server_config_file_path = server_asset_root_path + "config.ini";
+                    _server_config_file_path = server_asset_root_path + VDefine.config_file;
                     Debug.Log("服务器config.ini文件地址:" + _server_config_file_path);
                 }
                 return _server_config_file_path;

@@ -165,7 +165,7 @@ namespace Dalmevia
         {
             // Ids below 1000 are ignored without any message, so no handler gets registered for
             // them.
-            if ((int)messageID < 1000)
+            if (messageID < MsgID.Min)
             {
                 return;
             }

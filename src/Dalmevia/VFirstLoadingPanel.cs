@@ -3,7 +3,7 @@ namespace Dalmevia {
 		/// <summary>
 		/// The prefab name has to match the asset the UI module resolves for panels.
 		/// </summary>
-		public VFirstLoadingPanel() : base ("first_loading_panel") {
+		public VFirstLoadingPanel() : base (VDefine.FIRST_LOADING_PANEL) {
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace Dalmevia
         //加载所有Shader
         private void LoadAllShader()
         {
-            string shaderNameTemp = ".shader.bundle";
+            string shaderNameTemp = VDefine.SHADER_SUFFIX + VDefine.BUNDLE_SUFFIX;
             // Copies the keys into a list so the loop does not iterate the live dictionary.
             List<EProject> allKeys = VTools.ToDynList<EProject>(V.Pool<VMainfestPool>().project2manifest.Keys);
             foreach (EProject project in allKeys)
@@ -74,7 +74,7 @@ namespace Dalmevia
         //加载所有静态数据
         private void LoadAllStaticData()
         {
-            string sheetNameTemp = "Assets/VXlsxAssets".ToLower();
+            string sheetNameTemp = VDefine.xlsx_asset_folder.ToLower();
             string suffix = ".asset.bundle";
             // Throws if the Resources manifest was never recorded. It is skipped if it loaded as
             // null.

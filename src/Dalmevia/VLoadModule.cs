@@ -43,7 +43,7 @@ namespace Dalmevia
         public void LoadBundle(VBundleInfo bundleInfo, Action<string, Object> loadCallBack, bool asDepend = false, bool requestAsset = true, bool cacheBundle = false)
         {
             //有些依赖资源的加载过程中不需要缓存依赖资源，但是依赖的资源本身是需要缓存的
-            if (!cacheBundle && bundleInfo.shortPath.Contains(".shader"))
+            if (!cacheBundle && bundleInfo.shortPath.Contains(VDefine.SHADER_SUFFIX))
             {
                 // Shader bundles are always cached, whatever the caller passes.
                 cacheBundle = true;
@@ -478,10 +478,10 @@ namespace Dalmevia
                 return true;
 
             //shader（包括variants）的路径比较
-            if (shortPath1.Contains(".shader") && shortPath2.Contains(".shader"))
+            if (shortPath1.Contains(VDefine.SHADER_SUFFIX) && shortPath2.Contains(VDefine.SHADER_SUFFIX))
             {
-                return Path.GetFileName(shortPath1.Replace(".bundle", string.Empty)) ==
-                       Path.GetFileName(shortPath2.Replace(".bundle", string.Empty));
+                return Path.GetFileName(shortPath1.Replace(VDefine.BUNDLE_SUFFIX, string.Empty)) ==
+                       Path.GetFileName(shortPath2.Replace(VDefine.BUNDLE_SUFFIX, string.Empty));
             }
             return false;
         }

@@ -66,9 +66,9 @@ namespace Dalmevia
             {
                 // For a name like "ui/panel.bundle", the asset is looked up as "panel", which is
                 // the file name with ".bundle" removed.
-                if (bundle.name.Contains(".bundle"))
+                if (bundle.name.Contains(VDefine.BUNDLE_SUFFIX))
                 {
-                    unityObject = bundle.LoadAsset(Path.GetFileNameWithoutExtension(bundle.name.Replace(".bundle", string.Empty)));
+                    unityObject = bundle.LoadAsset(Path.GetFileNameWithoutExtension(bundle.name.Replace(VDefine.BUNDLE_SUFFIX, string.Empty)));
                 }
                 else
                 {

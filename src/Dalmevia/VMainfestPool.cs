@@ -36,7 +36,7 @@ namespace Dalmevia
                 // The manifest bundle is named after its folder. For a prefix "res" the path is
                 // "res/res".
                 project2manifestPath.Add(project, assetPathPrefix + "/" + assetPathPrefix);
-                project2versionInfoPath.Add(project, assetPathPrefix + "/assets/version.asset.bundle");
+                project2versionInfoPath.Add(project, assetPathPrefix + "/" + VDefine.version_info_asset_bundle_name);
             }
         }
 

@@ -287,7 +287,7 @@ namespace Dalmevia
 
                     // Example: id 0x0102 with a 300-byte body gives the header 02 01 2C 01,
                     // followed by the 300 bytes.
-                    byte[] message = new byte[length + 4];
+                    byte[] message = new byte[length + HEAD_SIZE];
 
                     //协议码
                     message[0] = (byte)(msgid & 0xFF);
@@ -295,7 +295,7 @@ namespace Dalmevia
                     //消息长度
                     message[2] = (byte)(length & 0xFF);
                     message[3] = (byte)((length >> 8) & 0xFF);
-                    encryptMsg.CopyTo(message, 4);
+                    encryptMsg.CopyTo(message, HEAD_SIZE);
 
                     //异步写数据 注意: 如果没有这个线程发消息会丢失
                     try
@@ -520,9 +520,9 @@ namespace Dalmevia
                 client.EndConnect(ar);
 
                 //开始异步收取服务器消息
-                var item = new RecvItemObject(client, new byte[4], 4);
+                var item = new RecvItemObject(client, new byte[HEAD_SIZE], HEAD_SIZE);
                 var stream = client.GetStream();
-                stream.BeginRead(item.bufs, 0, 4, OnEndRead, item);
+                stream.BeginRead(item.bufs, 0, HEAD_SIZE, OnEndRead, item);
 
                 _state = EClientState.Connected;
                 MakeNetworkMessage(MsgID.CLIENT_CONNECTED);
@@ -643,12 +643,12 @@ namespace Dalmevia
                     // A message with a zero length still arrives as a message with an empty body.
                     AddReceiveMessage(new VReadMessage(ms, item.msgid));
 
-                    item.bufs = new byte[4];
-                    item.total = 4;
+                    item.bufs = new byte[HEAD_SIZE];
+                    item.total = HEAD_SIZE;
                     item.current = 0;
                     item.msgid = 0;
                     item.state = RecvItemObject.EReadState.ReadHeader;
-                    item.client.GetStream().BeginRead(item.bufs, 0, 4, OnEndRead, item);
+                    item.client.GetStream().BeginRead(item.bufs, 0, HEAD_SIZE, OnEndRead, item);
                 }
                 else
                 {

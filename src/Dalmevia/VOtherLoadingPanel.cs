@@ -3,7 +3,7 @@ namespace Dalmevia {
 		/// <summary>
 		/// The prefab name has to match the asset the UI module resolves for panels.
 		/// </summary>
-		public VOtherLoadingPanel() : base("other_loading_panel") {
+		public VOtherLoadingPanel() : base(VDefine.OTHER_LOADING_PANEL) {
 		}
 	}
 }

@@ -60,11 +60,11 @@ namespace Dalmevia {
 			}else if (stateType == typeof(VBasePanelClosedState) || stateType.IsSubclassOf(typeof(VBasePanelClosedState))) {
 				// Closed runs only while the panel is on layer 5, the layer Open sets; a panel
 				// that was never opened gets no Closed call.
-				if(this.gameobject.layer == 5) {
+				if(this.gameobject.layer == VDefine.Layer_UI) {
 					this.Closed ();
 
 					this._canvas.enabled = false;
-					VTools.SetLayer(this._canvas.gameObject, 2, true);
+					VTools.SetLayer(this._canvas.gameObject, VDefine.Layer_IgnoreRaycast, true);
 				}
 			}
 		}
@@ -122,7 +122,7 @@ namespace Dalmevia {
 			__gb.transform.SetParent (this._canvas.transform);
 			__gb.gameObject.SetActive (true);
 
-			VTools.SetLayer (this._canvas.gameObject, 2, true);
+			VTools.SetLayer (this._canvas.gameObject, VDefine.Layer_IgnoreRaycast, true);
 
 			base.OnPrefabLoadBack(shortPath, __gb, args);
 
@@ -310,7 +310,7 @@ namespace Dalmevia {
 					this._canvas.enabled = true;
 					this._graphicRaycaster.enabled = true;
 
-					VTools.SetLayer(this._canvas.gameObject, 5, true);
+					VTools.SetLayer(this._canvas.gameObject, VDefine.Layer_UI, true);
 
 					base.Open (direct, args);
 

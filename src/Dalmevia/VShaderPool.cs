@@ -40,7 +40,7 @@ namespace Dalmevia
             {
                 // The key is the file name without ".bundle". For "a/b/x.shader.bundle" the key is
                 // "x.shader".
-                string key = Path.GetFileName(interim.Replace(".bundle", string.Empty));
+                string key = Path.GetFileName(interim.Replace(VDefine.BUNDLE_SUFFIX, string.Empty));
                 if (!_fileName2ShaderDict.ContainsKey(key))
                 {
                     _fileName2ShaderDict.Add(key, shader);
@@ -79,9 +79,9 @@ namespace Dalmevia
         /// </summary>
         public bool isShaderLoaded(string shortPath)
         {
-            if(shortPath.Contains(".shader"))
+            if(shortPath.Contains(VDefine.SHADER_SUFFIX))
             {
-                string key = Path.GetFileName(shortPath.Replace(".bundle", string.Empty));
+                string key = Path.GetFileName(shortPath.Replace(VDefine.BUNDLE_SUFFIX, string.Empty));
                 return _fileName2ShaderDict.ContainsKey(key);
             }
             return false;

@@ -64,7 +64,7 @@ namespace Dalmevia
                 _gameobject.transform.position = Vector3.zero;
                 _gameobject.transform.eulerAngles = Vector3.zero;
                 _gameobject.transform.localScale = Vector3.one;
-                VTools.SetLayer(_gameobject, 0, true);
+                VTools.SetLayer(_gameobject, VDefine.Layer_Default, true);
             }
             else
             {
@@ -92,7 +92,7 @@ namespace Dalmevia
                 _gameobject.transform.position = Vector3.zero;
                 _gameobject.transform.eulerAngles = Vector3.zero;
                 _gameobject.transform.localScale = Vector3.one;
-                VTools.SetLayer(_gameobject, 0, true);
+                VTools.SetLayer(_gameobject, VDefine.Layer_Default, true);
             }
         }
 

@@ -124,7 +124,7 @@ namespace Dalmevia
         public VUIModule()
         {
             GameObject findGo = null;
-            Transform findTf = VEntry.instance.transform.Find("Canvas");
+            Transform findTf = VEntry.instance.transform.Find(VDefine.UI_CANVAS_NAME);
             findGo = findTf != null ? findTf.gameObject : null;
             if (findGo != null)
             {
@@ -139,7 +139,7 @@ namespace Dalmevia
                 _canvasScale = _canvas.GetComponent<CanvasScaler>();
             }
 
-            findTf = VEntry.instance.transform.Find("UICamera");
+            findTf = VEntry.instance.transform.Find(VDefine.UI_CAMERA_NAME);
             findGo = findTf != null ? findTf.gameObject : null;
             if (findGo != null)
             {
@@ -155,7 +155,7 @@ namespace Dalmevia
                 _uicamera.farClipPlane = 1000f;
             }
 
-            findTf = VEntry.instance.transform.Find("BGCamera");
+            findTf = VEntry.instance.transform.Find(VDefine.BG_CAMERA_NAME);
             findGo = findTf != null ? findTf.gameObject : null;
             if (findGo != null)
             {
@@ -401,7 +401,7 @@ namespace Dalmevia
             // Each panel sits 50 units nearer the camera than the one before it. The first panel
             // gets 950 and the tenth gets 500, so past about 19 panels the plane distance reaches
             // zero or below.
-            float tempValue = 1000f;
+            float tempValue = VDefine.Panel_Z_Start;
             // Sorting layer 0 is never used, because the counter increases before its first use.
             int tempSortingLayer = 0;
 
@@ -409,7 +409,7 @@ namespace Dalmevia
             // Later entries in the list draw on top.
             for (int i = 0, imax = _dynamicDepthPanelList.Count; i < imax; i++)
             {
-                tempValue -= 50f;
+                tempValue -= VDefine.Panel_Z_Interval;
                 tempSortingLayer++;
                 //保证为_dynamicDepthPanelList链表中最靠后的显示
                 tempPanel = _dynamicDepthPanelList[i];
@@ -439,7 +439,7 @@ namespace Dalmevia
 
             for (int i = 0, imax = _fixDepthPanelList.Count; i < imax; i++)
             {
-                tempValue -= 50f;
+                tempValue -= VDefine.Panel_Z_Interval;
                 tempSortingLayer++;
                 //保证为_fixDepthPanelList链表中最靠后的显示
                 tempPanel = _fixDepthPanelList[i];
@@ -739,7 +739,7 @@ namespace Dalmevia
                 {
                     // Layer 5 is Unity's built-in UI layer. A panel whose canvas is on another
                     // layer is skipped for updates but still gets its callbacks.
-                    if (tempPanel.gameobject != null && tempPanel.canvas.gameObject.layer == 5)//UI
+                    if (tempPanel.gameobject != null && tempPanel.canvas.gameObject.layer == VDefine.Layer_UI)
                     {
                         tempPanel.DoUpdate();
                     }
@@ -822,16 +822,16 @@ namespace Dalmevia
                 case EUIAsset.Panel:
                     // Only the fixed folder part is lowered here; the whole path is lowered again
                     // below, so asset names are matched case-insensitively.
-                    path = "bundle_resources/" + "Assets/VPanels".ToLower() + "/" + assetName + ".prefab";
+                    path = VDefine.project_resources_bundle_folder_name + "/" + VDefine.panel_prefab_root.ToLower() + "/" + assetName + ".prefab";
                     break;
                 case EUIAsset.Component:
-                    path = "bundle_resources/" + "Assets/VComponents".ToLower() + "/" + assetName + ".prefab";
+                    path = VDefine.project_resources_bundle_folder_name + "/" + VDefine.component_prefab_root.ToLower() + "/" + assetName + ".prefab";
                     break;
                 case EUIAsset.Atlas:
-                    path = "bundle_resources/" + "Assets/VAtlases".ToLower() + "/" + assetName + ".prefab";
+                    path = VDefine.project_resources_bundle_folder_name + "/" + VDefine.atlas_prefab_root.ToLower() + "/" + assetName + ".prefab";
                     break;
                 case EUIAsset.UIEffect:
-                    path = "bundle_resources/" + "Assets/VEffects".ToLower() + "/" + assetName + ".prefab";
+                    path = VDefine.project_resources_bundle_folder_name + "/" + VDefine.effect_prefab_root.ToLower() + "/" + assetName + ".prefab";
                     break;
                 default:
                     // Unknown asset types use the name as given, still lowered and with ".bundle"
@@ -840,7 +840,7 @@ namespace Dalmevia
                     break;
             }
 
-            return path.ToLower() + ".bundle";
+            return path.ToLower() + VDefine.BUNDLE_SUFFIX;
         }
     }
 }
