@@ -105,12 +105,12 @@ namespace Dalmevia
         /// Matches the loaded path against the manifest paths exactly. The first result for a
         /// project wins and later duplicates are ignored.
         /// </summary>
-        protected override void OnAssetLoadBack(string interim, UnityEngine.Object asset)
+        protected override void OnAssetLoadBack(string shortPath, UnityEngine.Object asset)
         {
-            base.OnAssetLoadBack(interim, asset);
+            base.OnAssetLoadBack(shortPath, asset);
             foreach (KeyValuePair<EProject, string> one in project2manifestPath)
             {
-                if (interim == one.Value)
+                if (shortPath == one.Value)
                 {
                     AssetBundleManifest mani =  (asset as AssetBundleManifest);
                     if (!project2manifest.ContainsKey(one.Key))

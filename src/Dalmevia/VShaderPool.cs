@@ -32,15 +32,15 @@ namespace Dalmevia
             }
         }
 
-        protected override void OnAssetLoadBack(string interim, Object asset)
+        protected override void OnAssetLoadBack(string shortPath, Object asset)
         {
-            base.OnAssetLoadBack(interim, asset);
+            base.OnAssetLoadBack(shortPath, asset);
             Shader shader = (asset as Shader);
             if (shader != null)
             {
                 // The key is the file name without ".bundle". For "a/b/x.shader.bundle" the key is
                 // "x.shader".
-                string key = Path.GetFileName(interim.Replace(VDefine.BUNDLE_SUFFIX, string.Empty));
+                string key = Path.GetFileName(shortPath.Replace(VDefine.BUNDLE_SUFFIX, string.Empty));
                 if (!_fileName2ShaderDict.ContainsKey(key))
                 {
                     _fileName2ShaderDict.Add(key, shader);

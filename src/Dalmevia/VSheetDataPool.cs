@@ -34,9 +34,9 @@ namespace Dalmevia
         /// Assets that are not ScriptableObjects are ignored. Two sheets of the same type with the
         /// same name throw on Dictionary.Add.
         /// </summary>
-        protected override void OnAssetLoadBack(string interim, Object asset)
+        protected override void OnAssetLoadBack(string shortPath, Object asset)
         {
-            base.OnAssetLoadBack(interim, asset);
+            base.OnAssetLoadBack(shortPath, asset);
             //缓存ScriptableObject
             if (asset is ScriptableObject)
             {
