@@ -106,8 +106,8 @@ public class AdjustSdk : XSingleton<AdjustSdk>
 
             #region 解析线上配置 获取event_id和opts
 
-            string param = MagicSDKUtil.MagicGetOnlineParam("in_app_adjust_opts");
-            string event_ids = MagicSDKUtil.ParseUMengOnlineConfig(param, "event_ids");
+            string param = MagicSDKUtil.MagicGetOnlineParam(MagicSDKUtil.IN_APP_ADJUST_OPTS);
+            string event_ids = MagicSDKUtil.ParseUMengOnlineConfig(param, MagicSDKUtil.EVENT_IDS);
             if (!string.IsNullOrEmpty(event_ids))
             {
                 this.event_ids = event_ids.Split(',');
@@ -116,9 +116,9 @@ public class AdjustSdk : XSingleton<AdjustSdk>
             {
                 return;
             }
-            eventOpts_1 = ParseEventOpts(MagicSDKUtil.ParseUMengOnlineConfig(param, "event1_opts"));
-            eventOpts_2 = ParseEventOpts(MagicSDKUtil.ParseUMengOnlineConfig(param, "event2_opts"));
-            eventOpts_3 = ParseEventOpts(MagicSDKUtil.ParseUMengOnlineConfig(param, "event3_opts"));
+            eventOpts_1 = ParseEventOpts(MagicSDKUtil.ParseUMengOnlineConfig(param, MagicSDKUtil.EVENT_1_OPTS));
+            eventOpts_2 = ParseEventOpts(MagicSDKUtil.ParseUMengOnlineConfig(param, MagicSDKUtil.EVENT_2_OPTS));
+            eventOpts_3 = ParseEventOpts(MagicSDKUtil.ParseUMengOnlineConfig(param, MagicSDKUtil.EVENT_3_OPTS));
             #endregion
 
             // Compares dates only: positive means first launch on a later day, zero the same day,

@@ -58,8 +58,8 @@ public class BallBase : VSyncGamObject
 
         // The whole hierarchy goes on layer 9, then the root alone is set back to 10.
         // SetBallRelation only treats layer-10 colliders as balls.
-        VTools.SetLayer(gameobject, 9, true);
-        gameobject.layer = 10;
+        VTools.SetLayer(gameobject, Mydefine.Layer_Ball, true);
+        gameobject.layer = Mydefine.Layer_Ball_Trigger;
 
         ///球组件
         Trigger2DDivertor.onTriggerEnter2D += onTriggerEnter2D;
@@ -147,7 +147,7 @@ public class BallBase : VSyncGamObject
             var cc2D = explosionTrigger.AddComponent<CircleCollider2D>();
             cc2D.radius = Radius * 1.5f;
             explosionTrigger.transform.position = transform.position;
-            explosionTrigger.layer = 9;
+            explosionTrigger.layer = Mydefine.Layer_Ball;
 
             DOVirtual.DelayedCall(0.25f, () => { Object.Destroy(explosionTrigger); });
         }else
@@ -193,7 +193,7 @@ public class BallBase : VSyncGamObject
     {
         // Only same-type ball roots are linked. Enter and exit update both balls so the links stay
         // symmetric.
-        if (relationCollider.gameObject.layer.Equals(10))
+        if (relationCollider.gameObject.layer.Equals(Mydefine.Layer_Ball_Trigger))
         {
             var otherBall = _ballMgr.GetBallBaseByGo(relationCollider.gameObject);
             if (otherBall != null)

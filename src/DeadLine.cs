@@ -55,7 +55,7 @@ public class DeadLine : VSyncGamObject
         _gamingLogicMgr = gamingLogicMgr;
         _spriteRenderer = transform.GetComponent<SpriteRenderer>();
         _spriteRenderer.size = new Vector2(MIN_WARNING_LENGTH, _spriteRenderer.size.y);
-        gameobject.SetLayer(8, true);
+        gameobject.SetLayer(Mydefine.Layer_Obstacle, true);
     }
 
     public void onTriggerStay2D(Collider2D collider)
@@ -64,7 +64,7 @@ public class DeadLine : VSyncGamObject
             return;
 
         // Only colliders on layer 9 are tracked; the line itself is put on layer 8.
-        if (collider.gameObject.layer == 9)
+        if (collider.gameObject.layer == Mydefine.Layer_Ball)
         {
             if (_collider_stayTime_Dic.ContainsKey(collider))
             {
@@ -91,7 +91,7 @@ public class DeadLine : VSyncGamObject
 
     public void onTriggerExit2D(Collider2D collider)
     {
-        if (collider.gameObject.layer == 9 && _collider_stayTime_Dic.ContainsKey(collider))
+        if (collider.gameObject.layer == Mydefine.Layer_Ball && _collider_stayTime_Dic.ContainsKey(collider))
         {
             _collider_stayTime_Dic.Remove(collider);
             // The warning is cleared only if no remaining ball is still over the warning

@@ -33,9 +33,9 @@ public class HomePanel : VPanel {
                 MagicSingleton<MagicSdk>.Instance.onEvent("Play_main");
 
                 var mainSceneSheetData = V.SheetData<SceneSheetData>();
-                // Scene key 1001 must exist in the scene sheet or the dictionary lookup throws
-                // before the scene launches.
-                var sceneRow = mainSceneSheetData.key2RowDataDict[1001];
+                // The gaming scene's key must exist in the scene sheet or the dictionary lookup
+                // throws before the scene launches.
+                var sceneRow = mainSceneSheetData.key2RowDataDict[(int)SceneId.GamingScene];
                 var sceneBundlePath = sceneRow.sceneBunldePath;
                 V.Launch2Scene(V.SceneLoader<GamingSceneLoader>(), V.Scene<NormalGamingScene>(), sceneBundlePath, (success) => { });
 
