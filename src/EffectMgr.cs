@@ -24,22 +24,22 @@ public class EffectMgr : GamingMgrBase
     public void PlayBallExplosion(Vector2 pos,Color32 color)
     {
         // The object is not kept; its constructor alone starts the effect.
-        ExplosionDropItem item = new ExplosionDropItem(pos,color);
+        new ExplosionDropItem(pos,color);
     }
     public void PlayScoreAddEffect(Vector2 pos, int score)
     {
-        AddScoreItem item = new AddScoreItem(pos, score);
+        new AddScoreItem(pos, score);
     }
     public void PlayNormalExplosionEffect(Vector2 pos, Color32 color32)
     {
-        NormalExplosionItem item = new NormalExplosionItem(pos, color32);
+        new NormalExplosionItem(pos, color32);
     }
     public void PlayBigBallExplosionEffect(Vector2 pos, Color32 color32)
     {
-        BigBallExplosionItem item = new BigBallExplosionItem(pos, color32);
+        new BigBallExplosionItem(pos, color32);
     }
     public void PlayLinkBallExplosionEffect(Vector2 pos, Color32 color32)
     {
-        LinkBallExplosionItem item = new LinkBallExplosionItem(pos, color32);
+        new LinkBallExplosionItem(pos, color32);
     }
 }
