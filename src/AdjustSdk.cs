@@ -11,10 +11,10 @@ public class AdjustSdk : XSingleton<AdjustSdk>
     private int[] eventOpts_1;
     private int[] eventOpts_2;
     private int[] eventOpts_3;
-    private DateTime _tempTime;
+    private DateTime _playStartTime;
     protected AdjustSdk()
     {
-        _tempTime = DateTime.Now;
+        _playStartTime = DateTime.Now;
     }
 
 
@@ -124,16 +124,16 @@ public class AdjustSdk : XSingleton<AdjustSdk>
             // Compares dates only: positive means first launch on a later day, zero the same day,
             // negative a clock set back.
             int result = DateTime.Compare(DateTime.Now.Date, ADjustLastLoginTime.Date);
-            _tempTime = DateTime.Now;
+            _playStartTime = DateTime.Now;
 
             // Keep the previous login before overwriting it, so the gap below uses the old date.
-            var temp = ADjustLastLoginTime;
+            var lastLoginTime = ADjustLastLoginTime;
             ADjustLastLoginTime = DateTime.Now;
 
             Debug.Log("登录时间检测：result =" + result);
             if (result > 0 )
             {
-                TimeSpan timeSpan = DateTime.Now.Date - temp.Date;
+                TimeSpan timeSpan = DateTime.Now.Date - lastLoginTime.Date;
                 Debug.Log("时间差 ： timeSpan.TotalDays = " + timeSpan.TotalDays);
                 // Only a gap of exactly one day extends the streak, e.g. last login on the 3rd and
                 // now the 4th.
@@ -204,8 +204,8 @@ public class AdjustSdk : XSingleton<AdjustSdk>
     {
         // Elapsed time since Create or the previous call; only positive spans are added, so a
         // clock set back adds nothing.
-        var timeSpan = DateTime.Now - _tempTime;
-        _tempTime = DateTime.Now;
+        var timeSpan = DateTime.Now - _playStartTime;
+        _playStartTime = DateTime.Now;
         if (timeSpan.TotalSeconds > 0)
         {
             Debug.Log("本次游戏的时间是：" + timeSpan.TotalSeconds);
@@ -223,8 +223,7 @@ public class AdjustSdk : XSingleton<AdjustSdk>
         if (!string.IsNullOrEmpty(str) && !(_AdjustEventRecord + ",").Contains("," + str + ","))
         {
             // The record is a comma-joined list with a leading comma, e.g. ",a,b".
-            string curentId = _AdjustEventRecord + ("," + str);
-            AdjustEventRecord = curentId;
+            AdjustEventRecord = _AdjustEventRecord + ("," + str);
             return true;
         }
         else
@@ -285,12 +284,12 @@ public class AdjustSdk : XSingleton<AdjustSdk>
         if (!String.IsNullOrEmpty(str))
         {
             string[] strParam = str.Split(',');
-            int[] _eventOpts1 = new int[strParam.Length];
+            int[] eventOpts = new int[strParam.Length];
             for (int i = 0, length = strParam.Length; i < length; i++)
             {
-                _eventOpts1[i] = Convert.ToInt32(strParam[i]);
+                eventOpts[i] = Convert.ToInt32(strParam[i]);
             }
-            return _eventOpts1;
+            return eventOpts;
         }
         else
         {

@@ -10,14 +10,14 @@ public class HomeScene : VScene
         if (can)
         {
             MagicSDKUtil.MagicHideBanner();
-            // Args, when given, must be a bool restore flag, then a stage id, then a level id; a
-            // shorter array throws here.
+            // Args, when given, must be the bool exit flag, then the coins before the run and the
+            // coins earned; a shorter array throws here.
             if (args_.Length != 0)
             {
-                var needResoreGuan = (bool)args_[0];
-                var stageId = (int)args_[1];
-                var levelId = (int)args_[2];
-                V.UIModule<MUIModule>().OpenPanel<HomePanel>(args: new object[] { needResoreGuan, stageId, levelId});//进入主界面
+                var isExit = (bool)args_[0];
+                var originalCoin = (int)args_[1];
+                var toAddCoin = (int)args_[2];
+                V.UIModule<MUIModule>().OpenPanel<HomePanel>(args: new object[] { isExit, originalCoin, toAddCoin});//进入主界面
             }
             else {
                 V.UIModule<MUIModule>().OpenPanel<HomePanel>();

@@ -503,8 +503,8 @@ public static class MagicSDKUtil
         {
             return -1;
         }
-        int RESULT_ICON_SWT = System.Convert.ToInt32(str_result_icon_swt);
-        if (RESULT_ICON_SWT >= 1)
+        int result_icon_swt = System.Convert.ToInt32(str_result_icon_swt);
+        if (result_icon_swt >= 1)
         {
             string str_guide_icon_type = MagicSDKUtil.ParseUMengOnlineConfig(onlineParams, MagicSDKUtil.GUIDE_ICON_TYPE);
             if (string.IsNullOrEmpty(str_guide_icon_type))
